@@ -1,0 +1,10 @@
+namespace ZalteTro.Core;
+
+/// <summary>
+/// What a client update did.
+/// </summary>
+internal enum UpdateResult
+{
+    UpToDate,
+    Updated,
+}
