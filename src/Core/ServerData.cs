@@ -26,7 +26,7 @@ internal sealed class ServerStatus
 internal sealed class NewsSection
 {
     /// <summary>
-    /// Set by no code shown here; the view can use it to mark the first section.
+    /// Set by ApiClient on each post's first section; the view draws no separator above it.
     /// </summary>
     public bool First { get; set; }
     public string Title { get; set; } = "";
