@@ -29,11 +29,7 @@ internal static class SelfUpdater
 
         // Downloaded and checked away from the launcher, so a bad file changes nothing next to it.
         var download = Path.GetTempFileName();
-        if (!ClientUpdater.Same(await ClientUpdater.DownloadAsync(baseUrl + manifest.LauncherFile, download, "Aktualizacja launchera...", progress, token), manifest.LauncherSha256))
-        {
-            File.Delete(download);
-            throw new InvalidDataException("Pobrany plik launchera jest uszkodzony.");
-        }
+        await ClientUpdater.DownloadAsync(baseUrl + manifest.LauncherFile, download, manifest.LauncherSha256, "Aktualizacja launchera...", "Pobrany plik launchera jest uszkodzony.", progress, token);
 
         var launcher = Environment.ProcessPath;
         File.Move(launcher, OldPath, overwrite: true);
