@@ -8,7 +8,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Resources;
 using ZalteTro.Core;
 
 namespace ZalteTro;
@@ -19,7 +18,7 @@ namespace ZalteTro;
 /// It drives the update, writes the settings and opens links, so the XAML can stay a plain
 /// picture of it: a `Binding`, a `Visibility` trigger or a command.
 /// </summary>
-internal sealed class MainViewModel : System.ComponentModel.INotifyPropertyChanged
+internal sealed class MainViewModel : INotifyPropertyChanged
 {
     // Numbers are shown in Polish format.
     private static readonly CultureInfo Polish = new("pl-PL");
