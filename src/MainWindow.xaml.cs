@@ -77,11 +77,11 @@ public partial class MainWindow
     /// <summary>
     /// Handles only WM_SIZING and passes every other message on untouched.
     /// </summary>
-    private nint WndProc(nint hwnd, int msg, IntPtr wParam, nint lParam, ref bool handled)
+    private nint WndProc(nint hwnd, int msg, nint wParam, nint lParam, ref bool handled)
     {
-        if (msg != WMSizing) return IntPtr.Zero;
+        if (msg != WMSizing) return 0;
 
-        var rect = (Rect32)Marshal.PtrToStructure(lParam, typeof(Rect32));
+        var rect = Marshal.PtrToStructure<Rect32>(lParam);
         // wParam is the edge being dragged, as WM_SIZING defines: 1 left, 2 right, 3 top, 4
         // top-left, 5 top-right, 6 bottom, 7 bottom-left, 8 bottom-right.
         var edge = wParam.ToInt32();
@@ -104,7 +104,7 @@ public partial class MainWindow
         // Windows it was changed.
         Marshal.StructureToPtr(rect, lParam, fDeleteOld: true);
         handled = true;
-        return new IntPtr(1);
+        return 1;
     }
 
     [StructLayout(LayoutKind.Sequential)]
